@@ -7,7 +7,7 @@ namespace KactusDiscovery
     /// </summary>
     public class ServiceWrapper<T>
     {
-        private T m_Channel;
+        private T g_Channel;
 
         /// <param name="valueA">The application server's address, host:port.</param>
         /// <param name="valueB">The service's name on that server.</param>
@@ -16,12 +16,12 @@ namespace KactusDiscovery
             // The contract requires sessions; net.tcp without security is sessionful.
             NetTcpBinding lBinding = new NetTcpBinding(SecurityMode.None);
             EndpointAddress lAddress = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
-            m_Channel = new ChannelFactory<T>(lBinding, lAddress).CreateChannel();
+            g_Channel = new ChannelFactory<T>(lBinding, lAddress).CreateChannel();
         }
 
         public T Channel
         {
-            get { return m_Channel; }
+            get { return g_Channel; }
         }
     }
 }

@@ -15,18 +15,18 @@ namespace AppServer
     public class ServidorAplicacion : IKPnCppenWCF
     {
         // Shared by all sessions, as a database would be.
-        private static readonly Dictionary<string, byte[]> gProveedores = new Dictionary<string, byte[]>();
+        private static readonly Dictionary<string, byte[]> g_Proveedores = new Dictionary<string, byte[]>();
         public static readonly List<string> Salidas = new List<string>();
         // The session channels of every host, aborted when their host closes.
-        private static readonly List<OperationContext> gSesiones = new List<OperationContext>();
+        private static readonly List<OperationContext> g_Sesiones = new List<OperationContext>();
 
-        private string m_Usuario;
-        private string m_Empresa = "";
+        private string g_Usuario;
+        private string g_Empresa = "";
 
         public ServidorAplicacion()
         {
-            lock (gSesiones)
-                gSesiones.Add(OperationContext.Current);
+            lock (g_Sesiones)
+                g_Sesiones.Add(OperationContext.Current);
         }
 
         /// <summary>
@@ -39,11 +39,11 @@ namespace AppServer
             // Mono's ServiceHost leaves the sessions' sockets open when it closes; they are dropped here.
             lHost.Closing += (pSender, pArgs) =>
             {
-                lock (gSesiones)
+                lock (g_Sesiones)
                 {
-                    foreach (OperationContext lSesion in gSesiones.Where(lSesion => lSesion.Host == pSender))
+                    foreach (OperationContext lSesion in g_Sesiones.Where(lSesion => lSesion.Host == pSender))
                         lSesion.Channel.Abort();
-                    gSesiones.RemoveAll(lSesion => lSesion.Host == pSender);
+                    g_Sesiones.RemoveAll(lSesion => lSesion.Host == pSender);
                 }
             };
             lHost.Open();
@@ -63,7 +63,7 @@ namespace AppServer
         private void Registrar(string pStLlamada, bool pBoValidar = true)
         {
             Console.WriteLine(pStLlamada);
-            if (pBoValidar && m_Usuario == null)
+            if (pBoValidar && g_Usuario == null)
                 throw new FaultException("La sesion no ha iniciado: ejecute ProgramLogin");
         }
 
@@ -77,7 +77,7 @@ namespace AppServer
                 pStError = "Usuario no informado";
                 return 1;
             }
-            m_Usuario = lStUsuario;
+            g_Usuario = lStUsuario;
             pDataOUT = new object[] { lStUsuario };
             pStError = "";
             return 0;
@@ -92,7 +92,7 @@ namespace AppServer
         public void AsignaEmpresa(object[] pDataIN)
         {
             Registrar("AsignaEmpresa " + pDataIN[0]);
-            m_Empresa = Convert.ToString(pDataIN[0]);
+            g_Empresa = Convert.ToString(pDataIN[0]);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -105,7 +105,7 @@ namespace AppServer
                 pStError = "Sentencia SQL vacia";
                 return 1;
             }
-            pDataOUT = new object[] { lStSQL, m_Usuario, m_Empresa };
+            pDataOUT = new object[] { lStSQL, g_Usuario, g_Empresa };
             pStError = "";
             return 0;
         }
@@ -139,8 +139,8 @@ namespace AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Registrar("AS_ApplyUpdates " + ProviderName);
-            lock (gProveedores)
-                gProveedores[ProviderName] = (byte[])Delta;
+            lock (g_Proveedores)
+                g_Proveedores[ProviderName] = (byte[])Delta;
             ErrorCount = 0;
             return null;
         }
@@ -149,8 +149,8 @@ namespace AppServer
         {
             Registrar("AS_GetRecords " + ProviderName + " " + CommandText);
             byte[] lDatos;
-            lock (gProveedores)
-                if (!gProveedores.TryGetValue(ProviderName, out lDatos))
+            lock (g_Proveedores)
+                if (!g_Proveedores.TryGetValue(ProviderName, out lDatos))
                     lDatos = new byte[0];
             // RecsOut tells how many params arrived.
             RecsOut = Params.Length;
@@ -160,8 +160,8 @@ namespace AppServer
         public object AS_GetProviderNames()
         {
             Registrar("AS_GetProviderNames");
-            lock (gProveedores)
-                return string.Join(",", gProveedores.Keys);
+            lock (g_Proveedores)
+                return string.Join(",", g_Proveedores.Keys);
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
