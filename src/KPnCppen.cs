@@ -25,8 +25,8 @@ namespace KPnCppenBD
         }
 
         /// <summary>
-        /// Rebuilds the channel and logs in again after a dropped or timed-out session. The old
-        /// channel in com is replaced without being closed.
+        /// Rebuilds the channel and logs in again after a dropped or timed-out session. Set_Appserver
+        /// aborts the old channel in com.
         /// </summary>
         private void InicializaServer()
         {
@@ -35,8 +35,9 @@ namespace KPnCppenBD
             Set_Appserver(g_valueA, g_valueB);
             // Replays the last login payload saved by ProgramLogin, so the session must have
             // logged in once before a reconnect can work. A result of 1 aborts the retry with the
-            // server's error text.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // server's error text, and a login that failed in transport (0 with no data, see
+            // ProgramLogin) with the transport's error text.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw (new COMException(g_Txterror));
             }
@@ -70,13 +71,12 @@ namespace KPnCppenBD
                 lObjResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (lObjResult == null ? DBNull.Value : lObjResult);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException lExcepcion)
             {
-                // Unlike most calls here, a timeout on ApplyUpdates also reconnects and resends
-                // the same delta.
+                // The server may have applied the delta before the timeout, so it is not resent:
+                // the session is rebuilt and the timeout is reported.
                 InicializaServer();
-                lObjResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (lObjResult == null ? DBNull.Value : lObjResult);
+                throw (new COMException(lExcepcion.GetType().FullName + Message));
             }
             catch (Exception lExcepcion)
             {
@@ -298,8 +298,8 @@ namespace KPnCppenBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // Transport failures during login do not throw. They return 0 with the error text,
-                // and 0 is the value InicializaServer treats as not failing.
+                // Transport failures during login do not throw. They return 0 with the error text
+                // and 0 as data, which InicializaServer treats as a failed login.
                 p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
@@ -382,13 +382,15 @@ namespace KPnCppenBD
         }
 
         /// <summary>
-        /// Replaces com with a channel to the new server without closing the previous one. It must
-        /// be called before any other member, because com starts out null.
+        /// Replaces com with a channel to the new server, aborting the previous one. It must be
+        /// called before any other member, because com starts out null.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = ((new ServiceWrapper<ServiceReference.IKPnCppenWCF>(valueA, valueB)).Channel);
         }
 
@@ -517,14 +519,12 @@ namespace KPnCppenBD
                 pDataOUT = lData_out;
                 return liResult;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException lExcepcion)
             {
+                // The server may have run the statement before the timeout, so it is not run
+                // again: the session is rebuilt and the timeout is reported.
                 InicializaServer();
-                object[] liData_in = (object[])pDataIN;
-                object[] lData_out;
-                int liResult = com.EjecutarSQL(liData_in, out lData_out, out pStError);
-                pDataOUT = lData_out;
-                return liResult;
+                throw (new COMException(lExcepcion.GetType().FullName + "  " + Message));
             }
             catch (Exception lExcepcion)
             {
