@@ -25,8 +25,8 @@ namespace KPnCppenBD
         }
 
         /// <summary>
-        /// Rebuilds the channel and logs in again after a dropped or timed-out session. Set_Appserver
-        /// aborts the old channel in com.
+        /// Rebuilds the channel and logs in again after a dropped or timed-out session.
+        /// Set_Appserver aborts the old channel in com.
         /// </summary>
         private void InicializaServer()
         {
@@ -35,7 +35,7 @@ namespace KPnCppenBD
             Set_Appserver(g_valueA, g_valueB);
             // Replays the last login payload saved by ProgramLogin, so the session must have
             // logged in once before a reconnect can work. A result of 1 aborts the retry with the
-            // server's error text, and a login that failed in transport (0 with no data, see
+            // server's error text, and a login that failed in transport (0 with 0 as data, see
             // ProgramLogin) with the transport's error text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
