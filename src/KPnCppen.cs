@@ -16,8 +16,8 @@ namespace KPnCppenBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Direccion;
+        private string g_Servicio;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KPnCppen()
@@ -32,7 +32,7 @@ namespace KPnCppenBD
         {
             // Caches the connection arguments so that a later reconnect can build a new channel to
             // the same server.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Direccion, g_Servicio);
             // Replays the last login payload saved by ProgramLogin, so the session must have
             // logged in once before a reconnect can work. A result of 1 aborts the retry with the
             // server's error text, and a login that failed in transport (0 with 0 as data, see
@@ -385,13 +385,13 @@ namespace KPnCppenBD
         /// Replaces com with a channel to the new server, aborting the previous one. It must be
         /// called before any other member, because com starts out null.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStDireccion, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Direccion = pStDireccion;
+            g_Servicio = pStServicio;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = ((new ServiceWrapper<ServiceReference.IKPnCppenWCF>(valueA, valueB)).Channel);
+            com = ((new ServiceWrapper<ServiceReference.IKPnCppenWCF>(pStDireccion, pStServicio)).Channel);
         }
 
         public void ActualizarSalidas(string pStCodProg)
