@@ -104,7 +104,7 @@ namespace KPnCppenBD
             else
             {
                 lObjParams = new object[1];
-                lObjParams[0] = (object)Params;
+                lObjParams[0] = Params;
             }
 
             try
@@ -500,9 +500,9 @@ namespace KPnCppenBD
         {
             try
             {
-                object[] liData_in = (object[])pDataIN;
+                object[] lData_in = (object[])pDataIN;
                 object[] lData_out;
-                int liResult = com.EjecutarSQL(liData_in, out lData_out, out pStError);
+                int liResult = com.EjecutarSQL(lData_in, out lData_out, out pStError);
                 pDataOUT = lData_out;
                 return liResult;
             }
@@ -513,9 +513,9 @@ namespace KPnCppenBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] liData_in = (object[])pDataIN;
+                object[] lData_in = (object[])pDataIN;
                 object[] lData_out;
-                int liResult = com.EjecutarSQL(liData_in, out lData_out, out pStError);
+                int liResult = com.EjecutarSQL(lData_in, out lData_out, out pStError);
                 pDataOUT = lData_out;
                 return liResult;
             }
